@@ -175,11 +175,10 @@ public class ZodiacButton : MonoBehaviour
 			}
 		}
 
-		bool previousWasLitThisGame = wasLitThisGame;
-		// The flag is sticky until Reset, so the achievement check runs once per game, on the
-		// first frame a charge appears.
+		// The flag is sticky until Reset. The achievements are checked whenever a charge is added,
+		// so the last sign to fill up is seen too.
 		wasLitThisGame |= stuckCometCount > 0;
-		if(!previousWasLitThisGame && wasLitThisGame) {
+		if(stuckCometCount > previousStuckCometCount) {
 			ZodiacPanel.CheckActivations();
 		}
 

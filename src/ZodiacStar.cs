@@ -34,7 +34,7 @@ public class ZodiacStar {
 		switch(spectralClass[0]) {
 		case 'O':
 		case 'B':
-			hue				= Hue.NearBlue;
+			hue				= Hue.Blue;
 			break;
 		case 'A':
 		case 'F':
@@ -44,7 +44,7 @@ public class ZodiacStar {
 			hue				= Hue.Yellow;
 			break;
 		case 'K':
-			hue				= Hue.NearRed;
+			hue				= Hue.Orange;
 			break;
 		default:
 			hue				= Hue.Red;
