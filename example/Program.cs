@@ -45,8 +45,8 @@ public static class Program {
 			break;
 		case "button":
 		case "hover":
-			GameObject target;
-			if(!Scene.objects.TryGetValue(words[1], out target) || !target.activeInHierarchy) {
+			GameObject target = GameObject.Find(words[1]);
+			if(target == null) {
 				output.WriteLine("no " + words[1] + " on the screen");
 				return true;
 			}

@@ -45,9 +45,9 @@ public static class Scene {
 		Make("SoundSlider", game, 390, 210).AddComponent<Slider>().value = 1f;
 		Make("MusicSlider", game, 390, 180).AddComponent<Slider>().value = 1f;
 
-		GameObject zodiac = Button("Zodiac0", Make("ZodiacPanel", null).transform, 30, 560);
+		GameObject zodiac = Button("Zodiac0", Make("ZodiacPanel", null).transform, 20, 560);
 		zodiac.AddComponent<ZodiacButton>();
-		Make("Symbol", zodiac.transform, 30, 560).AddComponent<RawImage>();
+		Make("Symbol", zodiac.transform, 20, 560).AddComponent<RawImage>();
 		Texts(zodiac.transform, 130, 560, "Text").color = Color.clear;
 		zodiac.transform.FindChild("TextBG").GetComponent<Text>().color = Color.clear;
 

@@ -22,7 +22,7 @@ public class Zodiac {
 	/// <summary>
 	/// The towers fill this share of the view, so none sits on its edge.
 	/// </summary>
-	private const float fit = 0.9f;
+	private const float fit = 0.8f;
 
 	private int number;
 	private List<int> lines;
