@@ -412,7 +412,7 @@ public class Enemy : MonoBehaviour
 			Shot s = sn.Value;
 			sn = sn.Next;
 			
-			RenderShot(s);
+			if(s.isAlive) RenderShot(s);	// a shot that has landed only waits for RemoveShots
 		}
 		RemoveShots();
 

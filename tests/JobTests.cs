@@ -105,11 +105,13 @@ public class JobTests {
 	public void TheWheelGoesDeeperToTheNextGoalAndItsBudget() {
 		using(Game game = new Game()) {
 			game.NewGame();
+			GameObject box = StarPath.boxes[0];
 			for(int step = 0; step < 11; step++) {
 				game.Do("wheel 0.5");
 			}
 			Assert.Equal(55f, Camera.main.transform.position.z);
 			Assert.Equal(55, StarPath.depth);
+			Assert.True(box == null);
 			Assert.Equal(1, Main.moneyGoal);
 			Assert.Contains("Max: Budget :11", game.Do("show"));
 			Assert.Equal(new string[] {"2", "3"}, Main.path.gameObject.GetComponentsInChildren<Text>().Select(t => t.text).Distinct().ToArray());
