@@ -34,8 +34,6 @@ namespace UnityEngine {
 
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 
-		public static Vector2 operator *(float d, Vector2 a) { return a * d; }
-
 		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 
 		public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 1e-10f; }
@@ -49,8 +47,6 @@ namespace UnityEngine {
 		public override bool Equals(object other) { return other is Vector2 && this == (Vector2)other; }
 
 		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2; }
-
-		public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
 	}
 
 	public struct Vector3 {
@@ -108,8 +104,6 @@ namespace UnityEngine {
 		public override bool Equals(object other) { return other is Vector3 && this == (Vector3)other; }
 
 		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
-
-		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
 	}
 
 	public struct Vector4 {
@@ -189,8 +183,6 @@ namespace UnityEngine {
 		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
 		public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-
-		public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}
 
 	public struct Color32 {

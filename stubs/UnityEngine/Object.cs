@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: objects, components, game objects and the transform hierarchy.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -26,8 +25,6 @@ namespace UnityEngine {
 		public override bool Equals(object other) { return base.Equals(other); }
 
 		public override int GetHashCode() { return base.GetHashCode(); }
-
-		public override string ToString() { return name; }
 
 		public static void Destroy(Object obj, float t = 0f) { Engine.Destroy(obj, t); }
 
@@ -133,7 +130,7 @@ namespace UnityEngine {
 	}
 
 	// Position is the parent's position plus localPosition: no parent rotation or scale applies.
-	public class Transform : Component, IEnumerable {
+	public class Transform : Component {
 		internal readonly List<Transform> children = new List<Transform>();
 		Transform parentTransform;
 
@@ -190,8 +187,6 @@ namespace UnityEngine {
 		public int childCount { get { return children.Count; } }
 
 		public Transform GetChild(int index) { return children[index]; }
-
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
 
 	// The host's side of the engine: the scene, the frame step and the calls Unity makes into scripts.
