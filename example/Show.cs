@@ -13,7 +13,7 @@ public static class Show {
 
 	public static void Print(TextWriter output) {
 		output.WriteLine(Time.timeScale == 0f ? "paused" : "running");
-		Text alert = Scene.objects["Alert"].GetComponent<Text>();
+		Text alert = Main.alert.GetComponent<Text>();
 		if(alert.text != string.Empty && alert.color.a > 0f) {
 			output.WriteLine("alert: " + Plain(alert.text));
 		}

@@ -58,7 +58,7 @@ public class Zodiac {
 		foreach(ZodiacStar star in stars) {
 			declination += star.pos.y / stars.Count;
 		}
-		float narrowing = -15f * Mathf.Cos(declination / 60f * Mathf.PI / 180f);
+		float narrowing = -15f * Mathf.Cos(declination / 60f * Mathf.Deg2Rad);
 		Vector2 min = new Vector2(float.MaxValue, float.MaxValue);
 		Vector2 max = new Vector2(float.MinValue, float.MinValue);
 		foreach(ZodiacStar star in stars) {
