@@ -53,6 +53,7 @@ public static class Program {
 			Input.mousePosition = target.transform.position;
 			Scene.eventSystem.pointerOver = target;
 			if(words[0] == "button") {
+				Engine.Step(frameTime);
 				Input.ReleaseButton(0);
 			}
 			break;

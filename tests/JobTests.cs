@@ -144,7 +144,9 @@ public class JobTests {
 			game.Do("button Unlock", "key 2", "button Upgrade2");
 			Assert.Equal(3f, Upgrades.repulsion);
 			Assert.Equal(3, Main.money);
-			game.Do("move 200 200", "click", "button Clear");
+			game.Do("move 200 200", "click", "move 300 200", "click");
+			Assert.Equal(2, Turrets.turrets.Count);
+			game.Do("button Clear");
 			Assert.Empty(Turrets.turrets);
 		}
 	}
