@@ -30,6 +30,7 @@ public class Enemy : MonoBehaviour
 	public GameObject armorBall;			// the armor bubble that surrounds the enemy
 	public GameObject binary;				// the secondary star in a binary boss
 	private bool isBoss;					// bosses are bigger, slower and have more health
+	private bool baseBoss;					// unmodified boss flag
 	
 	private LinkedList<Shot> shots;			// what shots tagging along the enemy
 	
@@ -72,7 +73,7 @@ public class Enemy : MonoBehaviour
 		
 		shots = new LinkedList<Shot>();
 		
-		this.isBoss = isBoss;
+		baseBoss = isBoss;
 		this.bossLevel = bossLevel;
 		
 		SetStats();
@@ -108,9 +109,8 @@ public class Enemy : MonoBehaviour
 		armor = baseArmor;
 		if(armor > 0) Tutorial.RunTutorial(8);
 		
-		// While the Capricorn 10 timer runs this inverts the stored boss flag, and it does so on
-		// every call, not just the first.
-		isBoss = (ZodiacPanel.zodiacTimes[9] > Main.gameTime) ? !this.isBoss : this.isBoss; // Capricorn 10 = dirty tricks
+		// While the Capricorn 10 timer runs the spawned boss flag is inverted.
+		isBoss = (ZodiacPanel.zodiacTimes[9] > Main.gameTime) ? !baseBoss : baseBoss; // Capricorn 10 = dirty tricks
 		bossScale = 1;
 		bossPower = BossPower.None;
 		transform.localScale = Vector3.one / 2;
@@ -757,7 +757,7 @@ public class Enemy : MonoBehaviour
 				{
 					// A shot that was already redirected may only jump to the opposite side of the
 					// list from its last jump.
-					if(!checkDown || isAbove == fromAbove)	// redirects must be 1 enemy above then 1 enemy below
+					if(!checkDown || isAbove != fromAbove)	// redirects must be 1 enemy above then 1 enemy below
 					{										// doesn't always happen because you mostly hit bottom enemies
 						if(Vector2.Distance(otherloz.v2pos, shotPos) <= range &&
 							StarPath.HasLOS(shotPos, otherloz.v2pos))

@@ -36,10 +36,10 @@ public static class Hues
 	{
 		if(clears == null)
 		{
-			// Clear colours are the first eight solids, with alpha set to 224 (about 88% opaque).
-			clears = new Color32[8];
+			// Clear colours are the nine solids, with alpha set to 224 (about 88% opaque).
+			clears = new Color32[9];
 			
-			for(int i = 0; i < 8; i++)
+			for(int i = 0; i < 9; i++)
 			{
 				Color32 c = GetSolid((Hue) i);
 				clears[i] = new Color32(c.r, c.g, c.b, 224);

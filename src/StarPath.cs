@@ -115,9 +115,12 @@ public class StarPath : MonoBehaviour {
     void BuildNebula(int d, int centerZ) {
         if (d / 100 < depth / 100 + 3) { Tutorial.RunTutorial(15); }
 
-        // z is taken from the reseeded sequence, so a rebuilt band looks up its existing nebula by
-        // z instead of making a duplicate.
+        // z, position and scale are taken from the reseeded sequence whether or not the nebula
+        // exists, so a rebuilt band draws the same values and looks up its existing nebula by z
+        // instead of making a duplicate.
         float z = (d / 100) * 100 + (Random.value * 100);
+        Vector3 localPosition = new Vector3(Random.value * 13 - (13 / 2f), Random.value * 10 - (10 / 2), z);
+        Vector3 localScale = new Vector3(Random.value * 2 + 1, Random.value * 2 + 1, 1);
         GameObject nebula = null;
         foreach (GameObject n in nebulas) {
             Vector3 pos = n.transform.localPosition;
@@ -130,8 +133,8 @@ public class StarPath : MonoBehaviour {
         if (nebula == null) {
             nebula = (GameObject)Instantiate(Resources.Load("Nebula"));
             nebula.transform.parent = Main.nebulas.transform;
-            nebula.transform.localPosition = new Vector3(Random.value * 13 - (13 / 2f), Random.value * 10 - (10 / 2), z);
-            nebula.transform.localScale = new Vector3(Random.value * 2 + 1, Random.value * 2 + 1, 1);
+            nebula.transform.localPosition = localPosition;
+            nebula.transform.localScale = localScale;
             if (ZodiacPanel.zodiacTimes[5] > Main.gameTime) { nebula.SetActive(false); }
             nebulas.AddLast(nebula);
         }

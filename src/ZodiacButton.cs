@@ -107,11 +107,10 @@ public class ZodiacButton : MonoBehaviour
 			break;
 		// Aquarius
 		case (int)Zodiac.Aquarius:
-			// Aquarius restarts the Aries timer as well. Range's int max is exclusive, so the last
-			// turret is never picked, and with an empty turret list the walk below dereferences
-			// null.
+			// Aquarius restarts the Aries timer as well. Range's int max is exclusive, so any
+			// turret may be picked; the sign's own turrets were just added, so there is one.
 			ZodiacPanel.zodiacTimes[(int)Zodiac.Aries] = Main.gameTime + zodiacRunTime;
-			int randomFakeTowerIndex = UnityEngine.Random.Range(0, Turrets.turrets.Count - 1);
+			int randomFakeTowerIndex = UnityEngine.Random.Range(0, Turrets.turrets.Count);
 			LinkedListNode<Turret> turretNode = Turrets.turrets.First;
 			for(int i = 0; i < randomFakeTowerIndex; ++i) {
 				turretNode = turretNode.Next;

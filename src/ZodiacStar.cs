@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -63,10 +64,10 @@ public class ZodiacStar {
 		return s.Substring(0, s.Length - 1);
 	}
 	private float HmsToFloat(string[] hms, bool offset = false) {
-		float hours		= float.Parse(hms[0]);
+		float hours		= float.Parse(hms[0], CultureInfo.InvariantCulture);
 		hours			= (offset && hours < 23) ? (hours + 24) : hours;
-		float min		= float.Parse(hms[1]);
-		float sec		= float.Parse(hms[2]);
+		float min		= float.Parse(hms[1], CultureInfo.InvariantCulture);
+		float sec		= float.Parse(hms[2], CultureInfo.InvariantCulture);
 		// The result is in minutes of the unit. For example 5h 30m 36s gives 5*60 + 30 + 0.6 =
 		// 330.6.
 		return hours * 60 + min + sec / 60f;

@@ -130,6 +130,11 @@ public class JobTests {
 			Vector2 centre = nebula.transform.localPosition;
 			Assert.False(StarPath.HasLOS(centre + new Vector2(-5f, 0f), centre + new Vector2(5f, 0f)));
 			Assert.True(StarPath.HasLOS(centre + new Vector2(-5f, 20f), centre + new Vector2(5f, 20f)));
+			Main.path.Build(20000);
+			int count = StarPath.nebulas.Count;
+			Assert.Contains(StarPath.nebulas.GroupBy(n => (int)n.transform.localPosition.z / 100), band => band.Count() > 1);
+			Main.path.Build(20001);
+			Assert.Equal(count, StarPath.nebulas.Count);
 		}
 	}
 

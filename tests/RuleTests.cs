@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -234,6 +236,17 @@ public class RuleTests {
 			Assert.All(Turrets.turrets, t => Assert.True(Mathf.Abs(t.v2pos.x) < 6.5f && Mathf.Abs(t.v2pos.y) < 5f));
 			Zodiacs.zodiac[Zodiac.Gemini].AddEffect();
 			Assert.Equal(16, Main.effects.GetComponentsInChildren<MeshRenderer>().Count(r => r.name == "Zodiac"));
+			Vector2[] positions = Turrets.turrets.Select(t => t.v2pos).ToArray();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try {
+				game.Start();
+			} finally {
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			game.NewGame();
+			Zodiacs.zodiac[Zodiac.Pisces].AddTurrets();
+			Assert.Equal(positions, Turrets.turrets.Select(t => t.v2pos));
 		}
 	}
 
