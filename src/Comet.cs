@@ -41,7 +41,7 @@ public class Comet : MonoBehaviour {
 		Comet comet = comet_go.AddComponent<Comet>();
 		comet.bossLevel = enemy.bossLevel;
 		comet.hue = enemy.currentHue;
-		comet.startPos = (Vector2)comet_go.transform.localPosition;
+		comet.startPos = comet_go.transform.localPosition;
 		comet.startTime = Main.gameTime;
 		comet.r1 = GetRandomFactor();
 		comet.r2 = GetRandomFactor();
@@ -68,7 +68,7 @@ public class Comet : MonoBehaviour {
 	/// </summary>
 	private static float Doughnut() {
 		float num = UnityEngine.Random.value - 0.5f;
-		num = ((!((double)num >= 0.0)) ? (num - 0.5f) : (num + 0.5f));
+		num = ((num >= 0f) ? (num + 0.5f) : (num - 0.5f));
 		return num * 3f;
 	}
 
@@ -89,8 +89,8 @@ public class Comet : MonoBehaviour {
 				// While zodiac slot 0 is active, pulses are drawn but kill no turrets.
 				if(ZodiacPanel.zodiacTimes[0] < Main.gameTime) {
 					foreach (Turret turret in Turrets.turrets) {
-						Vector2 vector4 = (Vector2)base.transform.localPosition;
-						float num11 = Mathf.Atan2 (turret.v2pos.y - vector4.y, turret.v2pos.x - vector4.x) * 180f / (float)Math.PI;
+						Vector2 vector4 = base.transform.localPosition;
+						float num11 = Mathf.Atan2 (turret.v2pos.y - vector4.y, turret.v2pos.x - vector4.x) * 180f / Mathf.PI;
 						// A turret dies if its bearing from the comet lies in the 20-degree band
 						// just below the pulse angle; the +180 check covers the opposite side of
 						// the beam.
@@ -107,7 +107,7 @@ public class Comet : MonoBehaviour {
 				GameObject pulse = (GameObject)UnityEngine.Object.Instantiate (Resources.Load ("Pulse"));
 				pulse.transform.parent = base.transform;
 				pulse.transform.localPosition = Vector3.zero;
-				pulse.transform.Rotate (new Vector3 (0f, 0f, (float)pulseDir [lastPulse]));
+				pulse.transform.Rotate (new Vector3 (0f, 0f, pulseDir [lastPulse]));
 				MeshRenderer[] pulse_pieces = pulse.GetComponentsInChildren<MeshRenderer> ();
 				for(int i = 0; i < pulse_pieces.Length; i++) {
 					pulse_pieces[i].material.color = new Color (UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value);
@@ -136,7 +136,7 @@ public class Comet : MonoBehaviour {
 						continue;
 					}
 					pulses.Remove (check);
-					check.Value.transform.parent = (Transform)null;
+					check.Value.transform.parent = null;
 					UnityEngine.Object.Destroy (check.Value);
 				}
 			}
@@ -150,7 +150,7 @@ public class Comet : MonoBehaviour {
 				LinkedListNode<GameObject> check = cur;
 				cur = cur.Next;
 				pulses.Remove (check);
-				check.Value.transform.parent = (Transform)null;
+				check.Value.transform.parent = null;
 				UnityEngine.Object.Destroy (check.Value);
 			}
 		}
@@ -198,7 +198,7 @@ public class Comet : MonoBehaviour {
 						Comets.comets.Remove (this);
 						ZodiacPanel.zodiacButtons[place].comets.AddLast (this);
 						catchTime = Main.gameTime;
-						startPos = (Vector2)base.transform.localPosition;
+						startPos = base.transform.localPosition;
 					}
 				}
 			}

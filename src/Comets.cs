@@ -31,7 +31,7 @@ public class Comets {
 			if(Main.isAlive && check.Value.isAlive) {
 				continue;
 			}
-			check.Value.transform.parent = (Transform)null;
+			check.Value.transform.parent = null;
 			ParticleSystem.EmissionModule pem = check.Value.GetComponent<ParticleSystem> ().emission;
 			// Stops emission but delays Destroy by 1 s so emitted particles can fade instead of
 			// vanishing.

@@ -57,7 +57,7 @@ public class Enemies : MonoBehaviour {
 			}
 			if(spawnGroup < 1f) {
 				// A new group of 1 to 18 enemies, skewed toward small groups.
-				spawnGroup = (float)UnityEngine.Random.Range (1, UnityEngine.Random.Range (1, 20));
+				spawnGroup = UnityEngine.Random.Range (1, UnityEngine.Random.Range (1, 20));
 				spawnRate = Mathf.Max (minSpawnTime, UnityEngine.Random.value * UnityEngine.Random.value * 2f);	
 				// The very first group after Reset spawns immediately; later groups wait at least
 				// minSpawnTime.
@@ -140,17 +140,17 @@ public class Enemies : MonoBehaviour {
 			}
 			// Child objects are detached before Destroy so they vanish this frame rather than
 			// lingering until end of frame.
-			check.Value.healthBar.transform.parent = (Transform)null;
+			check.Value.healthBar.transform.parent = null;
 			UnityEngine.Object.Destroy(check.Value.healthBar);
 			check.Value.healthBar = null;
-			check.Value.armorBall.transform.parent = (Transform)null;
+			check.Value.armorBall.transform.parent = null;
 			UnityEngine.Object.Destroy(check.Value.armorBall);
 			check.Value.armorBall = null;
 			check.Value.RemoveBinary();
 			check.Value.RemoveAllShots();
 			check.Value.RemoveAllRestrictions();
 			check.Value.RemoveAllPulses();
-			check.Value.transform.parent = (Transform)null;
+			check.Value.transform.parent = null;
 			UnityEngine.Object.Destroy(check.Value.gameObject);
 			check.Value = null;
 			enemies.Remove(check);

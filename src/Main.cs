@@ -110,7 +110,7 @@ public class Main : MonoBehaviour
         if (callback.m_bActive != 0) {
             // game overlay activated
             if (isAlive && Time.timeScale > 0f) {
-                Time.timeScale = (float)0f;
+                Time.timeScale = 0f;
                 // Setting alertTime 2.5s back starts the alert already scaled to 2.25 and partly
                 // faded.
                 alertTime = gameTime - 2.5f;
@@ -139,13 +139,13 @@ public class Main : MonoBehaviour
         Upgrades.Reset();
         main = this;
         GameObject o = GameObject.Find("Pointer");
-        pointer = o.AddComponent<Turret>() as Turret;
+        pointer = o.AddComponent<Turret>();
         o = GameObject.Find("Path");
-        path = o.AddComponent<StarPath>() as StarPath;
+        path = o.AddComponent<StarPath>();
         o = GameObject.Find("Turrets");
-        turrets = o.AddComponent<Turrets>() as Turrets;
+        turrets = o.AddComponent<Turrets>();
         o = GameObject.Find("Enemies");
-        enemies = o.AddComponent<Enemies>() as Enemies;
+        enemies = o.AddComponent<Enemies>();
         shots = GameObject.Find("Shots");
         effects = GameObject.Find("Effects");
         nebulas = GameObject.Find("Nebulas");
@@ -160,7 +160,7 @@ public class Main : MonoBehaviour
         tutorial.gameObject.SetActive(false);
         // StatusPanel was looked up earlier; the Status component is only added after the tutorial
         // is prepped.
-        status = o.AddComponent<Status>() as Status;
+        status = o.AddComponent<Status>();
         status.Prep();
         soundSlider = GameObject.Find("SoundSlider").GetComponent<Slider>();
         musicSlider = GameObject.Find("MusicSlider").GetComponent<Slider>();
@@ -168,23 +168,23 @@ public class Main : MonoBehaviour
         continueButton = GameObject.Find("ContinueButton");
         continueButtonBG = continueButton.transform.FindChild("TextBG").GetComponent<Text>();
         continueButtonText = continueButton.transform.FindChild("Text").GetComponent<Text>();
-        music = gameObject.AddComponent<AudioSource>() as AudioSource;
+        music = gameObject.AddComponent<AudioSource>();
         music.clip = Resources.Load("Sounds/HaydnOp76No5Pt4") as AudioClip;
         music.loop = true;
         music.Play();
-        enterBoss = gameObject.AddComponent<AudioSource>() as AudioSource;
+        enterBoss = gameObject.AddComponent<AudioSource>();
         enterBoss.clip = Resources.Load("Sounds/pChallenge") as AudioClip;
-        catchComet = gameObject.AddComponent<AudioSource>() as AudioSource;
+        catchComet = gameObject.AddComponent<AudioSource>();
         catchComet.clip = Resources.Load("Sounds/pMoonrise") as AudioClip;
-        activateConstellation = gameObject.AddComponent<AudioSource>() as AudioSource;
+        activateConstellation = gameObject.AddComponent<AudioSource>();
         activateConstellation.clip = Resources.Load("Sounds/bowString") as AudioClip;
-        siren = gameObject.AddComponent<AudioSource>() as AudioSource;
+        siren = gameObject.AddComponent<AudioSource>();
         siren.clip = Resources.Load("Sounds/alert") as AudioClip;
         siren.loop = true;
         // The siren loops silently from the start; Update drives its volume by enemy proximity.
         siren.volume = 0f;
         siren.Play();
-        arrowHitShield = gameObject.AddComponent<AudioSource>() as AudioSource;
+        arrowHitShield = gameObject.AddComponent<AudioSource>();
         arrowHitShield.clip = Resources.Load("Sounds/arrowHitShield") as AudioClip;
         status.gameObject.SetActive(false);
         // LoadGame sets the sliders and moneyGoalMax, so SetContinueButton and the prior slider

@@ -63,19 +63,19 @@ public class ZodiacButton : MonoBehaviour
 
 		switch(buttonNumber) {
 		// Aries
-		case (int)Zodiac.Aries:
+		case Zodiac.Aries:
 			break;
 		// Taurus
-		case (int)Zodiac.Taurus:
+		case Zodiac.Taurus:
 			break;
 		// Gemini
-		case (int)Zodiac.Gemini:
+		case Zodiac.Gemini:
 			break;
 		// Cancer
-		case (int)Zodiac.Cancer:
+		case Zodiac.Cancer:
 			break;
 		// Leo
-		case (int)Zodiac.Leo:
+		case Zodiac.Leo:
 			foreach(Enemy enemy in Enemies.enemies) {
 				enemy.currentHue	= Hue.White;
 				enemy.baseColor		= Hues.GetSolid(Hue.White);
@@ -83,33 +83,33 @@ public class ZodiacButton : MonoBehaviour
 			}
 			break;
 		// Virgo
-		case (int)Zodiac.Virgo:
+		case Zodiac.Virgo:
 			Main.path.HideAllNebulas();
 			break;
 		// Libra
-		case (int)Zodiac.Libra:
+		case Zodiac.Libra:
 			Main.money = Main.moneyMax;
 			Main.status.SetMessages();
 			break;
 		// Scorpius
-		case (int)Zodiac.Scorpius:
+		case Zodiac.Scorpius:
 			// Scorpius also restarts the Cancer timer, so the Cancer effect runs alongside it.
-			ZodiacPanel.zodiacTimes[(int)Zodiac.Cancer] = Main.gameTime + zodiacRunTime;
+			ZodiacPanel.zodiacTimes[Zodiac.Cancer] = Main.gameTime + zodiacRunTime;
 			break;
 		// Sagittarius
-		case (int)Zodiac.Sagittarius:
+		case Zodiac.Sagittarius:
 			break;
 		// Capricorn
-		case (int)Zodiac.Capricorn:
+		case Zodiac.Capricorn:
 			foreach(Enemy enemy in Enemies.enemies) {
 				enemy.SetStats();
 			}
 			break;
 		// Aquarius
-		case (int)Zodiac.Aquarius:
+		case Zodiac.Aquarius:
 			// Aquarius restarts the Aries timer as well. Range's int max is exclusive, so any
 			// turret may be picked; the sign's own turrets were just added, so there is one.
-			ZodiacPanel.zodiacTimes[(int)Zodiac.Aries] = Main.gameTime + zodiacRunTime;
+			ZodiacPanel.zodiacTimes[Zodiac.Aries] = Main.gameTime + zodiacRunTime;
 			int randomFakeTowerIndex = UnityEngine.Random.Range(0, Turrets.turrets.Count);
 			LinkedListNode<Turret> turretNode = Turrets.turrets.First;
 			for(int i = 0; i < randomFakeTowerIndex; ++i) {
@@ -134,7 +134,7 @@ public class ZodiacButton : MonoBehaviour
 			float x								= transform.position.x;
 			// Stuck slots sit 30 reference pixels apart, scaled from a 780x600 layout. On a
 			// 1560-wide screen the third slot is at (70 + 2*30) * 2 = 260 px.
-			x									+= (70 + stuckCometCount * 30) * (float)Screen.width / 780f;
+			x									+= (70 + stuckCometCount * 30) * Screen.width / 780f;
 			x									/= Screen.width;
 			float y								= transform.position.y;
 			y									+= -25f * Screen.height / 600f;
