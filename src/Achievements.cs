@@ -12,9 +12,9 @@ public class Achievements {
 		// Reads all eight achievement flags from Steam by enum name; count only grows here, so
 		// calling Prep twice double-counts.
 		for(int i = 0; i < 8; i++) {
-			Achievement achieved_enum = (Achievement)i;
-			Steamworks.SteamUserStats.GetAchievement(achieved_enum.ToString (), out achieved[i]);
-			Debug.Log(achieved_enum + " " + achieved[i]);
+			Achievement achievement = (Achievement)i;
+			Steamworks.SteamUserStats.GetAchievement(achievement.ToString (), out achieved[i]);
+			Debug.Log(achievement + " " + achieved[i]);
 			count += (achieved[i] ? 1 : 0);
 		}
 	}

@@ -67,13 +67,13 @@ public class Comet : MonoBehaviour {
 	/// e.g. random 0.7 gives (0.2 + 0.5) * 3 = 2.1.
 	/// </summary>
 	private static float Doughnut() {
-		float num = UnityEngine.Random.value - 0.5f;
-		num = ((num >= 0f) ? (num + 0.5f) : (num - 0.5f));
-		return num * 3f;
+		float result = UnityEngine.Random.value - 0.5f;
+		result = ((result >= 0f) ? (result + 0.5f) : (result - 0.5f));
+		return result * 3f;
 	}
 
 	public void Render() {
-		base.transform.localPosition = GetPoint(Main.gameTime - startTime);
+		transform.localPosition = GetPoint(Main.gameTime - startTime);
 		DrawPulses(Main.gameTime - Main.prevTime);
 	}
 
@@ -84,30 +84,30 @@ public class Comet : MonoBehaviour {
 			if(Mathf.FloorToInt (Main.gameTime) > Main.lastPulse && Mathf.FloorToInt (Main.gameTime) % (4 - bossLevel) == 0) {
 				// Cycles through the first bossLevel entries of pulseDir, so pulseDir needs at
 				// least bossLevel items; e.g. second 12 with bossLevel 2 gives 12 / 2 % 2 = 0.
-				int lastPulse = Mathf.FloorToInt (Main.gameTime) / (4 - bossLevel) % bossLevel;
+				int index = Mathf.FloorToInt (Main.gameTime) / (4 - bossLevel) % bossLevel;
 				
 				// While zodiac slot 0 is active, pulses are drawn but kill no turrets.
 				if(ZodiacPanel.zodiacTimes[0] < Main.gameTime) {
 					foreach (Turret turret in Turrets.turrets) {
-						Vector2 vector4 = base.transform.localPosition;
-						float num11 = Mathf.Atan2 (turret.v2pos.y - vector4.y, turret.v2pos.x - vector4.x) * 180f / Mathf.PI;
+						Vector2 position = transform.localPosition;
+						float bearing = Mathf.Atan2 (turret.v2pos.y - position.y, turret.v2pos.x - position.x) * 180f / Mathf.PI;
 						// A turret dies if its bearing from the comet lies in the 20-degree band
 						// just below the pulse angle; the +180 check covers the opposite side of
 						// the beam.
-						if(num11 > pulseDir[lastPulse] && num11 - 20f < pulseDir[lastPulse]) {
+						if(bearing > pulseDir[index] && bearing - 20f < pulseDir[index]) {
 							turret.isAlive = false;
 						}
-						num11 += 180f;
-						if(num11 > pulseDir[lastPulse] && num11 - 20f < pulseDir[lastPulse]) {
+						bearing += 180f;
+						if(bearing > pulseDir[index] && bearing - 20f < pulseDir[index]) {
 							turret.isAlive = false;
 						}
 					}
 				}
 
 				GameObject pulse = (GameObject)UnityEngine.Object.Instantiate (Resources.Load ("Pulse"));
-				pulse.transform.parent = base.transform;
+				pulse.transform.parent = transform;
 				pulse.transform.localPosition = Vector3.zero;
-				pulse.transform.Rotate (new Vector3 (0f, 0f, pulseDir [lastPulse]));
+				pulse.transform.Rotate (new Vector3 (0f, 0f, pulseDir [index]));
 				MeshRenderer[] pulse_pieces = pulse.GetComponentsInChildren<MeshRenderer> ();
 				for(int i = 0; i < pulse_pieces.Length; i++) {
 					pulse_pieces[i].material.color = new Color (UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value);
@@ -161,11 +161,11 @@ public class Comet : MonoBehaviour {
 	/// the second starts after z = 3, and startPos decays as 1/(z+1).
 	/// </summary>
 	public Vector3 GetPoint(float z) {
-		Vector2 v2pos = ((new Vector2(r1[0] * Mathf.Cos (r1[1] * z / 1f), r1[2] * Mathf.Sin (r1[3] * z / 1f)) * 
+		Vector2 firstOrbit = ((new Vector2(r1[0] * Mathf.Cos (r1[1] * z / 1f), r1[2] * Mathf.Sin (r1[3] * z / 1f)) * 
 			Mathf.Min (1f, z / 5f)) * Mathf.Max (0f, 1f - z / 5f)) * 2f;
-		Vector2 vector2 = new Vector2(r2[0] * Mathf.Cos (r2[1] * z / 1f), r2[2] * Mathf.Sin (r2[3] * z / 1f)) * 
+		Vector2 secondOrbit = new Vector2(r2[0] * Mathf.Cos (r2[1] * z / 1f), r2[2] * Mathf.Sin (r2[3] * z / 1f)) * 
 							Mathf.Max (0f, z / 3f - 1f);
-		Vector2 current = (startPos / (z + 1f)) + v2pos + vector2;
+		Vector2 current = (startPos / (z + 1f)) + firstOrbit + secondOrbit;
 		// Leaving the 10 by 8 half-extent play area marks the comet for removal by Comets.Render.
 		if(Mathf.Abs (current.x) > 10f || Mathf.Abs (current.y) > 8f) {
 			isAlive = false;
@@ -198,7 +198,7 @@ public class Comet : MonoBehaviour {
 						Comets.comets.Remove (this);
 						ZodiacPanel.zodiacButtons[place].comets.AddLast (this);
 						catchTime = Main.gameTime;
-						startPos = base.transform.localPosition;
+						startPos = transform.localPosition;
 					}
 				}
 			}

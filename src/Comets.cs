@@ -8,8 +8,8 @@ public class Comets {
 	public static void AddComets(Enemy enemy) {
 		// Nested Range gives 1 to 2 + bossLevel comets, skewed toward fewer; the upper bound is
 		// exclusive.
-		int num = UnityEngine.Random.Range (1, UnityEngine.Random.Range (1, 4 + enemy.bossLevel));
-		for(int i = 0; i < num; i++) {
+		int count = UnityEngine.Random.Range (1, UnityEngine.Random.Range (1, 4 + enemy.bossLevel));
+		for(int i = 0; i < count; i++) {
 			Comet comet = Comet.AddComet (enemy);
 			comets.AddLast (comet);
 		}

@@ -43,10 +43,10 @@ public class Effects {
 			while(cur != null) {
 				LinkedListNode<GameObject> check = cur;
 				cur = cur.Next;
-				GameObject node_check = check.Value;
+				GameObject obj = check.Value;
 				// Objects named otherwise stay in the list without fading; the name both picks the
 				// fade rate and is matched again in Fade.
-				switch(node_check.name) {
+				switch(obj.name) {
 					case "Detonation":
 						Fade (check, elapsed * 3f);
 						break;
@@ -72,16 +72,16 @@ public class Effects {
 	/// </summary>
 	private static void Fade(LinkedListNode<GameObject> checkNode, float fadeAmount) {
 		GameObject obj = checkNode.Value;
-		float num = obj.transform.GetComponent<MeshRenderer>().material.color.a - fadeAmount;
-		if(num > 0f) {
-			obj.transform.GetComponent<MeshRenderer>().material.color = new Color (UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value, num);
+		float alpha = obj.transform.GetComponent<MeshRenderer>().material.color.a - fadeAmount;
+		if(alpha > 0f) {
+			obj.transform.GetComponent<MeshRenderer>().material.color = new Color (UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value, alpha);
 			obj.transform.localPosition = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, StarPath.depth + 100);
 			if(obj.name == "Create") {
 				// Create rings grow from 0 to size 2 as they fade; Destroy rings shrink from 2 to
 				// 0.
-				obj.transform.localScale = Vector3.one * 2f * (1f - num);
+				obj.transform.localScale = Vector3.one * 2f * (1f - alpha);
 			} else if(obj.name == "Destroy") {
-				obj.transform.localScale = Vector3.one * 2f * num;
+				obj.transform.localScale = Vector3.one * 2f * alpha;
 			}
 		} else {
 			obj.transform.parent = null;

@@ -71,17 +71,17 @@ public class Enemies : MonoBehaviour {
 				// less for speed and armor; the differences can go negative.
 				spawnSpeed = UnityEngine.Random.value * (spawnRandomMax - spawnHealth);
 				spawnArmor = UnityEngine.Random.value * (spawnRandomMax - spawnHealth - spawnSpeed);
-				int num = (int)Mathf.Floor (                     
+				int roll = (int)Mathf.Floor (                     
                                 UnityEngine.Random.value * 
                                 (spawnRandomMax * 4f));
 				// Only a single-enemy group can be a boss, and only when the roll is at least 2;
 				// bosses take 2 off the roll.
-				isBoss = (num > 1 && spawnGroup == 1f);
-				num = (!isBoss) ? num : (num - 2);
+				isBoss = (roll > 1 && spawnGroup == 1f);
+				roll = (!isBoss) ? roll : (roll - 2);
 				// Every 9 roll steps raise the boss level by one and restart the hue cycle; e.g.
 				// roll 11 gives level 2, hue index 2.
-				bossLevel = (Mathf.Max (0, num) / 9) + 1;
-				spawnHue = (Hue)(num % 9);
+				bossLevel = (Mathf.Max (0, roll) / 9) + 1;
+				spawnHue = (Hue)(roll % 9);
 
 				// The Special hue is reserved for bosses; other enemies fall back to hue 0.
 				spawnHue = ((spawnHue == Hue.Special && !isBoss) ? 0 : spawnHue);
@@ -101,7 +101,7 @@ public class Enemies : MonoBehaviour {
 			Tutorial.RunTutorial (1);
 			GameObject enemy_go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Ball"));
 			enemy_go.name = "Enemy";
-			enemy_go.transform.parent = base.transform;
+			enemy_go.transform.parent = transform;
 			Enemy enemy = enemy_go.AddComponent<Enemy>();
 			enemy.Prep(spawnHue,
 				spawnHealth, spawnArmor, spawnSpeed,
@@ -112,20 +112,18 @@ public class Enemies : MonoBehaviour {
 	}
 
 	public void Render() {
-		LinkedList<Enemy> linkedList = new LinkedList<Enemy>();
-		LinkedList<Enemy> list = enemies;
+		LinkedList<Enemy> sortedList = new LinkedList<Enemy>();
 		// Reorders enemies by z each frame, and the list is rebuilt rather than sorted in place.
-		IOrderedEnumerable<Enemy> sorted = list.OrderBy(new Func<Enemy, float>(
-                                                      (Enemy e) => e.transform.localPosition.z));
-		foreach(Enemy current in sorted) {
-			linkedList.AddLast(current);
+		IOrderedEnumerable<Enemy> sorted = enemies.OrderBy(e => e.transform.localPosition.z);
+		foreach(Enemy enemy in sorted) {
+			sortedList.AddLast(enemy);
 		}
 
-		enemies = linkedList;
+		enemies = sortedList;
 		// Reset before rendering; presumably lowered by enemies during Render.
 		minEnemyDepth = StarPath.depth + 100;
-		foreach(Enemy current2 in enemies) {
-			current2.Render();
+		foreach(Enemy enemy in enemies) {
+			enemy.Render();
 		}
 		RemoveDeadEnemies();
 	}

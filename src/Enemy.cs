@@ -570,7 +570,7 @@ public class Enemy : MonoBehaviour
 			shotPos = Vector2.Lerp(shotPos, v2pos, timeChange / dist);
 			shot.transform.localPosition = new Vector3(shotPos.x, shotPos.y, shot.transform.localPosition.z);
 			shot.transform.localPosition = Vector3.Lerp(shot.transform.localPosition, // move it towards
-					base.transform.localPosition, timeChange / dist);				  // the ship
+					transform.localPosition, timeChange / dist);				  // the ship
 			
 			float offset = shot.transform.localPosition.z - StarPath.depth;
 			shot.transform.Rotate(new Vector3(0, 0, 9));					// keep rotating
@@ -598,16 +598,16 @@ public class Enemy : MonoBehaviour
 				if(shot.isSpecial || shot.hue == Hue.Orange)
 				{
 					Effects.AddDetonation(shot.transform.localPosition);
-					foreach(Enemy otherloz in Enemies.enemies)
+					foreach(Enemy other in Enemies.enemies)
 					{
-						if(this != otherloz)
+						if(this != other)
 						{
-							float dist2 = Vector2.Distance(otherloz.v2pos, shotPos);
+							float dist2 = Vector2.Distance(other.v2pos, shotPos);
 							if(dist2 < Upgrades.detonation)
 							{
 								// Detonation damage falls off linearly, from 1 at the centre to 0
 								// at Upgrades.detonation distance.
-								otherloz.Damage((shot.isSpecial)? Hue.Special : shot.hue, 1 -
+								other.Damage((shot.isSpecial)? Hue.Special : shot.hue, 1 -
 										dist2 / Upgrades.detonation, false);
 							}
 						}
@@ -713,9 +713,9 @@ public class Enemy : MonoBehaviour
 				// Money goes up by one, capped below moneyMax by turrets * conservation, e.g.
 				// money 5, max 20, 3 turrets, conservation 1 gives min(6, 17) = 6; the Max below
 				// means the cap never lowers money.
-				int temp = Mathf.Min(Main.money + 1, Main.moneyMax - Mathf.FloorToInt(Turrets.turrets.Count * Upgrades.conservation));
+				int earned = Mathf.Min(Main.money + 1, Main.moneyMax - Mathf.FloorToInt(Turrets.turrets.Count * Upgrades.conservation));
 				
-				Main.money = Mathf.Max(Main.money, temp);				// The player earns money
+				Main.money = Mathf.Max(Main.money, earned);				// The player earns money
 				Main.status.SetMessages();
 				
 				if(Upgrades.redirection > 0)
@@ -742,31 +742,31 @@ public class Enemy : MonoBehaviour
 	{
 		if(s.isAlive)
 		{
-			bool checkDown = s.GetComponent<Shot>().isRedir;
-			bool fromAbove = s.GetComponent<Shot>().isDown;
+			bool checkDown = s.isRedir;
+			bool fromAbove = s.isDown;
 			
 			Vector2 shotPos = new Vector2(s.transform.localPosition.x, s.transform.localPosition.y);
 			
 			bool isAbove = false;
-			foreach(Enemy otherloz in Enemies.enemies)
+			foreach(Enemy other in Enemies.enemies)
 			{
 				// isAbove turns true once this enemy has been passed in list order, so that order
 				// decides above and below.
-				isAbove |= otherloz == this;
-				if(otherloz != this && otherloz.gameObject.activeSelf)
+				isAbove |= other == this;
+				if(other != this && other.gameObject.activeSelf)
 				{
 					// A shot that was already redirected may only jump to the opposite side of the
 					// list from its last jump.
 					if(!checkDown || isAbove != fromAbove)	// redirects must be 1 enemy above then 1 enemy below
 					{										// doesn't always happen because you mostly hit bottom enemies
-						if(Vector2.Distance(otherloz.v2pos, shotPos) <= range &&
-							StarPath.HasLOS(shotPos, otherloz.v2pos))
+						if(Vector2.Distance(other.v2pos, shotPos) <= range &&
+							StarPath.HasLOS(shotPos, other.v2pos))
 						{
 							GameObject newShot = GameObject.Instantiate(s.gameObject);
 							newShot.GetComponent<Shot>().isRedir = true;
 							newShot.GetComponent<Shot>().isDown = isAbove;
 							
-							otherloz.shots.AddLast(newShot.GetComponent<Shot>());
+							other.shots.AddLast(newShot.GetComponent<Shot>());
 							return true;
 						}
 					}

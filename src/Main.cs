@@ -76,7 +76,7 @@ public class Main : MonoBehaviour
     static CSteamID steamId;
     static bool wasFullScreen;
     private Callback<GameOverlayActivated_t> gameOverlayActivated;
-    private CallResult<UserStatsReceived_t> userStatsRecieved;
+    private CallResult<UserStatsReceived_t> userStatsReceived;
 
     /// <summary>
     /// A save is only written once nextSave has passed, which debounces bursts of slider movement
@@ -97,8 +97,8 @@ public class Main : MonoBehaviour
             steamId = SteamUser.GetSteamID();
             Debug.Log(steamId.ToString());
             gameOverlayActivated = Callback<GameOverlayActivated_t>.Create(OnGameOverlayActivated);
-            userStatsRecieved = CallResult<UserStatsReceived_t>.Create(OnUserStatsReceived);
-            userStatsRecieved.Set(SteamUserStats.RequestUserStats(steamId));
+            userStatsReceived = CallResult<UserStatsReceived_t>.Create(OnUserStatsReceived);
+            userStatsReceived.Set(SteamUserStats.RequestUserStats(steamId));
         }
     }
 
@@ -523,14 +523,14 @@ public class Main : MonoBehaviour
     }
 
     static int DescrambleInt(string input,int iteration) {
-        int np = int.Parse(input.Substring(iteration*9,9));
+        int value = int.Parse(input.Substring(iteration*9,9));
         int rand = UnityEngine.Random.Range(0,999999999);
         // Adding 1e9 keeps the result non-negative before the modulo.
-        np = (np - rand + 1000000000) % 1000000000;
+        value = (value - rand + 1000000000) % 1000000000;
         // Reseeding from the next draw mirrors NewScramble followed by InitState in the writer,
         // keeping both sequences aligned field by field.
         UnityEngine.Random.InitState(NewScramble());
-        return np;
+        return value;
     }
 
     static int BitArrayToInt(BitArray bitArray) {

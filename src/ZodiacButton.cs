@@ -128,9 +128,9 @@ public class ZodiacButton : MonoBehaviour
 		LinkedListNode<Comet> cometNode = comets.First;
 		while(cometNode != null) {
 			// Next is read before any removal, so removing this node does not break the walk.
-			LinkedListNode<Comet> nextCometNode	= cometNode;
+			LinkedListNode<Comet> thisCometNode	= cometNode;
 			cometNode							= cometNode.Next;
-			Comet			comet				= nextCometNode.Value;
+			Comet			comet				= thisCometNode.Value;
 			float x								= transform.position.x;
 			// Stuck slots sit 30 reference pixels apart, scaled from a 780x600 layout. On a
 			// 1560-wide screen the third slot is at (70 + 2*30) * 2 = 260 px.
@@ -168,7 +168,7 @@ public class ZodiacButton : MonoBehaviour
 				// Emission stops first so the trail fades over the one-second delay before
 				// destruction.
 				Destroy(comet.gameObject, 1);
-				comets.Remove(nextCometNode);
+				comets.Remove(thisCometNode);
 			} else if(comet.isStuck) {
 				++stuckCometCount;
 			}
