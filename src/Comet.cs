@@ -59,7 +59,7 @@ public class Comet : MonoBehaviour {
 	private static Vector4 GetRandomFactor() {
 		// Components 0 and 2 are amplitudes in [2, 5); 1 and 3 are angular frequencies from
 		// Doughnut.
-		return new Vector4(1f * (UnityEngine.Random.value * 3f + 2f), Doughnut(), UnityEngine.Random.value * 3f + 2f, Doughnut());
+		return new Vector4(StarPath.xRatio * (UnityEngine.Random.value * StarPath.wild + StarPath.magMin), Doughnut(), UnityEngine.Random.value * StarPath.wild + StarPath.magMin, Doughnut());
 	}
 
 	/// <summary>
@@ -69,7 +69,7 @@ public class Comet : MonoBehaviour {
 	private static float Doughnut() {
 		float result = UnityEngine.Random.value - 0.5f;
 		result = ((result >= 0f) ? (result + 0.5f) : (result - 0.5f));
-		return result * 3f;
+		return result * StarPath.wild;
 	}
 
 	public void Render() {
@@ -86,8 +86,8 @@ public class Comet : MonoBehaviour {
 				// least bossLevel items; e.g. second 12 with bossLevel 2 gives 12 / 2 % 2 = 0.
 				int index = Mathf.FloorToInt (Main.gameTime) / (4 - bossLevel) % bossLevel;
 				
-				// While zodiac slot 0 is active, pulses are drawn but kill no turrets.
-				if(ZodiacPanel.zodiacTimes[0] < Main.gameTime) {
+				// While Aries is active, pulses are drawn but kill no turrets.
+				if(ZodiacPanel.zodiacTimes[Zodiac.Aries] < Main.gameTime) {
 					foreach (Turret turret in Turrets.turrets) {
 						Vector2 position = transform.localPosition;
 						float bearing = Mathf.Atan2 (turret.v2pos.y - position.y, turret.v2pos.x - position.x) * 180f / Mathf.PI;
@@ -161,9 +161,9 @@ public class Comet : MonoBehaviour {
 	/// the second starts after z = 3, and startPos decays as 1/(z+1).
 	/// </summary>
 	public Vector3 GetPoint(float z) {
-		Vector2 firstOrbit = ((new Vector2(r1[0] * Mathf.Cos (r1[1] * z / 1f), r1[2] * Mathf.Sin (r1[3] * z / 1f)) * 
+		Vector2 firstOrbit = ((new Vector2(r1[0] * Mathf.Cos (r1[1] * z / tame), r1[2] * Mathf.Sin (r1[3] * z / tame)) * 
 			Mathf.Min (1f, z / 5f)) * Mathf.Max (0f, 1f - z / 5f)) * 2f;
-		Vector2 secondOrbit = new Vector2(r2[0] * Mathf.Cos (r2[1] * z / 1f), r2[2] * Mathf.Sin (r2[3] * z / 1f)) * 
+		Vector2 secondOrbit = new Vector2(r2[0] * Mathf.Cos (r2[1] * z / tame), r2[2] * Mathf.Sin (r2[3] * z / tame)) * 
 							Mathf.Max (0f, z / 3f - 1f);
 		Vector2 current = (startPos / (z + 1f)) + firstOrbit + secondOrbit;
 		// Leaving the 10 by 8 half-extent play area marks the comet for removal by Comets.Render.
@@ -181,7 +181,7 @@ public class Comet : MonoBehaviour {
 					foreach (Enemy enemy in Enemies.enemies) {
 						Main.pointer.AddShot (enemy, hue);
 					}
-					if(ZodiacPanel.zodiacTimes[11] > Main.gameTime) {
+					if(ZodiacPanel.zodiacTimes[Zodiac.Pisces] > Main.gameTime) {
 						Upgrades.FullUpgrade ();
 						isAlive = false;
 					} else {

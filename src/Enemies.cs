@@ -48,8 +48,8 @@ public class Enemies : MonoBehaviour {
 	}
 
 	public void AddEnemies() {
-		// Spawning pauses while zodiac slot 3 or 7 is active.
-		if(Main.gameTime > spawnTime && Mathf.Max (ZodiacPanel.zodiacTimes[3], ZodiacPanel.zodiacTimes[7]) < Main.gameTime) {
+		// Spawning pauses while Cancer or Scorpius is active.
+		if(Main.gameTime > spawnTime && Mathf.Max (ZodiacPanel.zodiacTimes[Zodiac.Cancer], ZodiacPanel.zodiacTimes[Zodiac.Scorpius]) < Main.gameTime) {
 			if(spawnGroup > 0f) {
 				AddEnemy ();
 				spawnTime = Main.gameTime + spawnRate;
@@ -84,7 +84,7 @@ public class Enemies : MonoBehaviour {
 				spawnHue = (Hue)(roll % 9);
 
 				// The Special hue is reserved for bosses; other enemies fall back to hue 0.
-				spawnHue = ((spawnHue == Hue.Special && !isBoss) ? 0 : spawnHue);
+				spawnHue = ((spawnHue == Hue.Special && !isBoss) ? Hue.White : spawnHue);
 
 				spawnHealth = spawnHealth / 8f + 2f;
 				spawnSpeed = spawnSpeed / 8f + 2f;

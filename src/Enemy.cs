@@ -55,9 +55,9 @@ public class Enemy : MonoBehaviour
 	
 	public void Prep(Hue hue, float healthBonus, float armorBonus, float speedBonus, bool isBoss, int bossLevel)
 	{
-		// While the Capricorn 5 timer is still running, every spawned enemy is forced to white,
+		// While the Leo timer is still running, every spawned enemy is forced to white,
 		// whatever hue was requested.
-		currentHue = (ZodiacPanel.zodiacTimes[4] > Main.gameTime) ? Hue.White : hue;	// Capricorn 5 = all enemies are white
+		currentHue = (ZodiacPanel.zodiacTimes[Zodiac.Leo] > Main.gameTime) ? Hue.White : hue;	// Leo = all enemies are white
 		baseColor = Hues.GetSolid(currentHue);
 		// Spawn exactly on the horizon; Render only hides an enemy when z is strictly greater than
 		// depth + 100, so a new enemy is drawn at once.
@@ -109,8 +109,8 @@ public class Enemy : MonoBehaviour
 		armor = baseArmor;
 		if(armor > 0) Tutorial.RunTutorial(8);
 		
-		// While the Capricorn 10 timer runs the spawned boss flag is inverted.
-		isBoss = (ZodiacPanel.zodiacTimes[9] > Main.gameTime) ? !baseBoss : baseBoss; // Capricorn 10 = dirty tricks
+		// While the Capricorn timer runs the spawned boss flag is inverted.
+		isBoss = (ZodiacPanel.zodiacTimes[Zodiac.Capricorn] > Main.gameTime) ? !baseBoss : baseBoss; // Capricorn = dirty tricks
 		bossScale = 1;
 		bossPower = BossPower.None;
 		transform.localScale = Vector3.one / 2;
@@ -260,8 +260,8 @@ public class Enemy : MonoBehaviour
 			}
 		}
 		
-		// The enemy does not move while the zodiac slot 7 timer is still running.
-		if(ZodiacPanel.zodiacTimes[7] < Main.gameTime)
+		// The enemy does not move while the Scorpius timer is still running.
+		if(ZodiacPanel.zodiacTimes[Zodiac.Scorpius] < Main.gameTime)
 		z -= timeChange * speed * restrictionFactor;					// moves in away from the player (less depth)
 		
 		if(z < StarPath.depth)											// enemy reached it, you lose!
@@ -291,10 +291,10 @@ public class Enemy : MonoBehaviour
 			{
 				if(Vector2.Distance(v2pos, tr.v2pos) < 0.3f)				// the turret is considered destroyed if an enemy is on it
 				{
-					// While Capricorn 1 is active, a non-boss enemy without a power dies on a
+					// While Aries is active, a non-boss enemy without a power dies on a
 					// turret instead of destroying it.
-					if(ZodiacPanel.zodiacTimes[0] > Main.gameTime && bossPower == BossPower.None)
-					{								// Capricorn 1 = SP enemies wreck turrets
+					if(ZodiacPanel.zodiacTimes[Zodiac.Aries] > Main.gameTime && bossPower == BossPower.None)
+					{								// Aries = SP enemies wreck turrets
 						if(!isBoss)						// bosses are immune
 						{
 							Damage(Hue.Special, 1000000f, false);	// one-shot them
@@ -342,7 +342,7 @@ public class Enemy : MonoBehaviour
 			
 			DrawRestrictions();
 			
-			if(bossPower == BossPower.Gravity && ZodiacPanel.zodiacTimes[0] < Main.gameTime)
+			if(bossPower == BossPower.Gravity && ZodiacPanel.zodiacTimes[Zodiac.Aries] < Main.gameTime)
 			{
 				Main.turrets.Pull(transform.localPosition, timeChange, bossLevel);
 			}
@@ -366,7 +366,7 @@ public class Enemy : MonoBehaviour
 					// The directions are used in turn, one per pulse, cycling through all of them.
 					int index = (Mathf.FloorToInt(Main.gameTime) / (4 - bossLevel)) % bossLevel;
 					
-					if(ZodiacPanel.zodiacTimes[0] < Main.gameTime)
+					if(ZodiacPanel.zodiacTimes[Zodiac.Aries] < Main.gameTime)
 					{
 						foreach(Turret tr in Turrets.turrets)
 						{

@@ -356,11 +356,11 @@ public class Main : MonoBehaviour
         pointer.transform.localPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition) + mouseDistance;
         pointer.v2pos = new Vector2(pointer.transform.localPosition.x,pointer.transform.localPosition.y);
         range.transform.localPosition = pointer.transform.localPosition;
-        // While zodiacTimes[1] is in the future the camera drifts forward and slows as the
+        // While the Taurus time is in the future the camera drifts forward and slows as the
         // deadline nears. For example, 3s left gives 2 units per second. Enemies shift by the same
         // amount so their relative depth is kept.
-        if (ZodiacPanel.zodiacTimes[1] > gameTime) {
-            float zoomSpeed = (ZodiacPanel.zodiacTimes[1] - gameTime) * 2f/3f;
+        if (ZodiacPanel.zodiacTimes[Zodiac.Taurus] > gameTime) {
+            float zoomSpeed = (ZodiacPanel.zodiacTimes[Zodiac.Taurus] - gameTime) * 2f/3f;
             float dif = (gameTime - prevTime) * zoomSpeed;
             transform.localPosition = new Vector3(0f,0f,transform.localPosition.z + dif);
             foreach( Enemy enemy in Enemies.enemies ) {

@@ -70,8 +70,8 @@ public class StarPath : MonoBehaviour {
 
     void SetNebulas(int d) {
         RemoveNebulas(d);
-        // Nebulas appear only once game time has passed the sixth zodiac time.
-        if (Main.gameTime > ZodiacPanel.zodiacTimes[5]) {
+        // Nebulas appear only once game time has passed the Virgo time.
+        if (Main.gameTime > ZodiacPanel.zodiacTimes[Zodiac.Virgo]) {
             // The second argument is the centre used to fade each nebula; bands farther from d +
             // 100 get a lower alpha.
             BuildNebulas(d - 100, d + 100);
@@ -135,7 +135,7 @@ public class StarPath : MonoBehaviour {
             nebula.transform.parent = Main.nebulas.transform;
             nebula.transform.localPosition = localPosition;
             nebula.transform.localScale = localScale;
-            if (ZodiacPanel.zodiacTimes[5] > Main.gameTime) { nebula.SetActive(false); }
+            if (ZodiacPanel.zodiacTimes[Zodiac.Virgo] > Main.gameTime) { nebula.SetActive(false); }
             nebulas.AddLast(nebula);
         }
 

@@ -26,7 +26,7 @@ public class Status : MonoBehaviour {
         var upgls = Upgrades.GetStrings().Split(';');
         // Shown depth is counted in goals, offset by 2 to match the goal formula in
         // StarPath.Build.
-        SetMessage("Depth", "Depth " + ((StarPath.depth - 2) / 50 + 2).ToString() + "/" + (Main.moneyGoal + 2).ToString());
+        SetMessage("Depth", "Depth " + ((StarPath.depth - 2) / StarPath.goalD + 2).ToString() + "/" + (Main.moneyGoal + 2).ToString());
         SetMessage("Max", "Budget :" + Main.moneyMax.ToString());
         // With conservation below 1, each tower reserves only part of a coin; the floored reserved
         // amount is shown in brackets.
@@ -43,9 +43,9 @@ public class Status : MonoBehaviour {
         SetMessage("Upgrade2Facts", "(" + Main.pointer.currentHue.ToString() + " Only)\n" + upgls[3]);
         // The colour-only upgrade is hidden for the first hue until all eight colours are
         // unlocked.
-        Show("Upgrade2", (Main.pointer.currentHue != 0 || Upgrades.ColorsUnlocked > 7));
-        Show("Upgrade2Facts", (Main.pointer.currentHue != 0 || Upgrades.ColorsUnlocked > 7));
-        Show("Upgrade2FactsBG", (Main.pointer.currentHue != 0 || Upgrades.ColorsUnlocked > 7));
+        Show("Upgrade2", (Main.pointer.currentHue != Hue.White || Upgrades.ColorsUnlocked > 7));
+        Show("Upgrade2Facts", (Main.pointer.currentHue != Hue.White || Upgrades.ColorsUnlocked > 7));
+        Show("Upgrade2FactsBG", (Main.pointer.currentHue != Hue.White || Upgrades.ColorsUnlocked > 7));
         SetColor("Unlock", Upgrades.ColorUnlockCost <= Mathf.Min(Main.money, Main.moneyMax));
         // The next colour's facts are read only while some remain; the index would pass the last
         // hue otherwise.

@@ -63,14 +63,14 @@ public class Turret : MonoBehaviour {
     }
 
     void Update() {
-        // Once the tenth zodiac time passes, a fake tower becomes real for good; isFake is never
+        // Once the Aquarius time passes, a fake tower becomes real for good; isFake is never
         // set back here.
-        isFake = isFake && ZodiacPanel.zodiacTimes[10] > Main.gameTime;
+        isFake = isFake && ZodiacPanel.zodiacTimes[Zodiac.Aquarius] > Main.gameTime;
         if (!isFake) {
             ChooseTarget();
             // Reload time shrinks as repetition grows; special shots are only possible for the
             // first hue.
-            if (Main.gameTime >= nextShotTime) { isSpecial = currentHue == 0 && Random.value < Upgrades.refraction; AddShots(); nextShotTime = Main.gameTime + baseReloadTime / Upgrades.repetition; }
+            if (Main.gameTime >= nextShotTime) { isSpecial = currentHue == Hue.White && Random.value < Upgrades.refraction; AddShots(); nextShotTime = Main.gameTime + baseReloadTime / Upgrades.repetition; }
         }
     }
 
@@ -78,9 +78,9 @@ public class Turret : MonoBehaviour {
         targets.Clear();
         if (Main.isAlive) {
             var enemy = Enemies.enemies.First;
-            // The second zodiac effect lets a tower target up to 1000 enemies; otherwise only
+            // Gemini lets a tower target up to 1000 enemies; otherwise only
             // yellow or special towers take more than one.
-            float total = ZodiacPanel.zodiacTimes[2] > Main.gameTime ? 1000 : (!isSpecial && currentHue != Hue.Yellow ? 1 : Upgrades.duplication);
+            float total = ZodiacPanel.zodiacTimes[Zodiac.Gemini] > Main.gameTime ? 1000 : (!isSpecial && currentHue != Hue.Yellow ? 1 : Upgrades.duplication);
             while (enemy != null && targets.Count < total) {
                 if (CheckRange(enemy.Value)) { targets.AddLast(enemy.Value); }
                 enemy = enemy.Next;
@@ -96,9 +96,9 @@ public class Turret : MonoBehaviour {
     }
 
     /// <summary>
-    /// The eighth zodiac effect removes range and line-of-sight checks.
+    /// Sagittarius removes range and line-of-sight checks.
     /// </summary>
-    bool CheckRange(Enemy enemy) { return enemy.isAlive && enemy.gameObject.activeSelf && transform.localPosition != enemy.transform.localPosition && ((ZodiacPanel.zodiacTimes[8] > Main.gameTime) ? true : Vector2.Distance(v2pos, enemy.v2pos) <= baseRange * Upgrades.expansion && StarPath.HasLOS(v2pos, enemy.v2pos)); }
+    bool CheckRange(Enemy enemy) { return enemy.isAlive && enemy.gameObject.activeSelf && transform.localPosition != enemy.transform.localPosition && ((ZodiacPanel.zodiacTimes[Zodiac.Sagittarius] > Main.gameTime) ? true : Vector2.Distance(v2pos, enemy.v2pos) <= baseRange * Upgrades.expansion && StarPath.HasLOS(v2pos, enemy.v2pos)); }
     void AddShots() { foreach (var enemy in targets) { AddShot(enemy, Hue.White); } }
 
     public void AddShot(Enemy target, Hue hue = Hue.White) {

@@ -11,8 +11,8 @@ public class Turrets : MonoBehaviour {
         foreach (var turret in turrets) {
             // Any tower within 0.35 of the pointer counts as hit; only the first found is removed.
             if (Vector2.Distance(Main.pointer.v2pos, turret.v2pos) < 0.35f) {
-                // Removing a fake tower during the tenth zodiac effect grants a full upgrade.
-                if (turret.isFake && ZodiacPanel.zodiacTimes[10] > Main.gameTime) { Upgrades.FullUpgrade(); }
+                // Removing a fake tower during Aquarius grants a full upgrade.
+                if (turret.isFake && ZodiacPanel.zodiacTimes[Zodiac.Aquarius] > Main.gameTime) { Upgrades.FullUpgrade(); }
                 turret.isAlive = false;
                 RemoveTurrets(true);
                 Main.status.SetMessages();
@@ -27,7 +27,7 @@ public class Turrets : MonoBehaviour {
         foreach (var turret in turrets) {
             // Placing onto an existing tower removes it instead, unless the placement is free.
             if (Vector2.Distance(v2pos, turret.v2pos) < 0.35f) {
-                if (turret.isFake && !isFree && ZodiacPanel.zodiacTimes[10] > Main.gameTime) { Upgrades.FullUpgrade(); }
+                if (turret.isFake && !isFree && ZodiacPanel.zodiacTimes[Zodiac.Aquarius] > Main.gameTime) { Upgrades.FullUpgrade(); }
                 add = false;
                 turret.isAlive = false;
                 RemoveTurrets(true);
@@ -71,9 +71,9 @@ public class Turrets : MonoBehaviour {
             var oldNode = node;
             node = node.Next;
             if (!oldNode.Value.isAlive) {
-                // Any removal restarts the tenth zodiac timer, which ends fake-tower status in
+                // Any removal ends the Aquarius timer, which ends fake-tower status in
                 // Turret.Update.
-                ZodiacPanel.zodiacTimes[10] = Main.gameTime;
+                ZodiacPanel.zodiacTimes[Zodiac.Aquarius] = Main.gameTime;
                 if (isWithEffect) { Effects.AddRing(oldNode.Value.transform.localPosition, false); }
                 oldNode.Value.transform.parent = null;
                 Destroy(oldNode.Value.gameObject);
