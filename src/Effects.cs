@@ -22,13 +22,13 @@ public class Effects {
 	}
 
 	public static void AddRing(Vector3 v, bool create = true) {
-		GameObject ball = (GameObject)UnityEngine.Object.Instantiate (Resources.Load ("Ring"));
-		ball.name = (!create) ? "Destroy" : "Create";
-		ball.transform.parent = Main.effects.transform;
-		ball.transform.localPosition = v;
-		ball.transform.localScale = Vector3.one * 2f;
-		ball.transform.GetComponent<MeshRenderer> ().material.color = Color.white;
-		AddEffect (ball);
+		GameObject ring = (GameObject)UnityEngine.Object.Instantiate (Resources.Load ("Ring"));
+		ring.name = (!create) ? "Destroy" : "Create";
+		ring.transform.parent = Main.effects.transform;
+		ring.transform.localPosition = v;
+		ring.transform.localScale = Vector3.one * 2f;
+		ring.transform.GetComponent<MeshRenderer> ().material.color = Color.white;
+		AddEffect (ring);
 	}
 
 	/// <summary>

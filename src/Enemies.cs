@@ -120,7 +120,7 @@ public class Enemies : MonoBehaviour {
 		}
 
 		enemies = sortedList;
-		// Reset before rendering; presumably lowered by enemies during Render.
+		// Reset before rendering; each enemy on screen lowers it in its Render.
 		minEnemyDepth = StarPath.depth + 100;
 		foreach(Enemy enemy in enemies) {
 			enemy.Render();

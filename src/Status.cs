@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 
 public class Status : MonoBehaviour {
-    public Status() { }
-
     /// <summary>
     /// Found UI objects are cached by name so GameObject.Find runs once per name.
     /// </summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 public class Turrets : MonoBehaviour {
     public static LinkedList<Turret> turrets = new LinkedList<Turret>();
-    public Turrets() { }
 
     public void AddTurret() { AddTurret(Main.pointer.v2pos, Main.pointer.currentHue); }
 
