@@ -55,10 +55,10 @@ public class ZodiacPanel : MonoBehaviour {
 		Prep(11, "Pisces",		"If fishes were wishes...\nCatch comets for full upgrades");
 	}
 
-	static private void Prep(int x, string i, string t) {
-		zodiacButtons[x].transform.FindChild("Symbol").GetComponent<RawImage>().texture	= (Texture)Resources.Load("Images/" + i.ToLower());
-		zodiacButtons[x].transform.FindChild("Text").GetComponent<Text>().text			= t;
-		zodiacButtons[x].transform.FindChild("TextBG").GetComponent<Text>().text		= t;
+	static private void Prep(int number, string sign, string text) {
+		zodiacButtons[number].transform.FindChild("Symbol").GetComponent<RawImage>().texture	= (Texture)Resources.Load("Images/" + sign.ToLower());
+		zodiacButtons[number].transform.FindChild("Text").GetComponent<Text>().text			= text;
+		zodiacButtons[number].transform.FindChild("TextBG").GetComponent<Text>().text		= text;
 	}
 
 	static public void Reset() {
